@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Concurrent;
+using TORREBEX.Log;
+
+namespace LogPaths
+{
+    class LogFilePath
+    {
+        /// <summary>
+        /// 指定日志输出目录
+        /// </summary>
+        internal string BasePath = null;
+        internal string Extension = null;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal string BuildFileName(string o)
+        {
+            if (!string.IsNullOrEmpty(BasePath) &&
+                BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
+            {
+                return string.Format(BasePath, o) + (o == "" ? "" : @"" + o + @"_") +
+            DateTime.Now.ToString("yyyyMMdd") + Extension;
+            }
+            else
+            {
+                return BasePath + (o == "" ? "" : @"" + o + @"_") +
+            DateTime.Now.ToString("yyyyMMdd") + Extension;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal string BuildFileNameWithSuffix(string o)
+        {
+            if (!string.IsNullOrEmpty(BasePath) &&
+            BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
+            {
+                return string.Format(BasePath, o) + (o == "" ? "" : @"" + o + @"_") +
+                DateTime.Now.ToString("yyyyMMdd") + Extension;
+            }
+            else
+            {
+                return BasePath + (o == "" ? "" : @"" + o + @"_") +
+            DateTime.Now.ToString("yyyyMMdd") + @"_Exception" + Extension;
+            }
+        }
+
+        /// <summary>
+        /// 日志类 初始化
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public LogFilePath()
+        {
+            BasePath = AppDomain.CurrentDomain.BaseDirectory + @"Logs\";
+            Extension = ".log";
+        }
+    }
+
+}
