@@ -11,7 +11,7 @@ using TORREBEX.Log;
 
 namespace AsyncLogging
 {
-    class FileLogger : IDisposable
+    public class FileLogger : IDisposable
     {
         /// <summary>
         /// 需要消费的日志队列
@@ -649,6 +649,7 @@ namespace AsyncLogging
                 {
                     cancellation.Token.WaitHandle.WaitOne();
                 }
+                consumerTask.Wait();
                 consumerTask.Dispose();
             }
 
