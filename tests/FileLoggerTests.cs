@@ -75,7 +75,10 @@ namespace AsyncLogging.Tests
         public void DisposeWritesTheQueuedLineWithoutThrowing()
         {
             logger.Info("before dispose");
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
             logger.Dispose();
+
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), "Dispose waited for the idle timeout");
 
             Assert.Contains("before dispose", File.ReadAllText(Path.Combine(dir, Today + ".log")));
         }
@@ -131,6 +134,8 @@ namespace AsyncLogging.Tests
             WaitFor(Path.Combine(dir, Today + ".log"), "batch1");
             logger.Info("batch2" + batch);
             WaitFor(Path.Combine(dir, Today + "_2.log"), "batch2");
+            // 换文件后，写满的文件不再被打开
+            File.Open(Path.Combine(dir, Today + ".log"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             logger.Info("batch3" + batch);
             WaitFor(Path.Combine(dir, Today + "_3.log"), "batch3");
 
@@ -168,6 +173,35 @@ namespace AsyncLogging.Tests
             logger.Info("after unblocked");
 
             Assert.Contains("while blocked", WaitFor(path, "after unblocked"));
+        }
+
+        [Fact]
+        public void AFullBufferThatFailsToWriteGoesToTheExceptionFile()
+        {
+            // 默认目录下当天的日志文件被一个目录占着；缓存到 10000000 字节时写入失败，缓存转写到异常日志，新的一条留到下次写入
+            FileLogger defaultLogger = new FileLogger();
+            string logs = AppDomain.CurrentDomain.BaseDirectory + "Logs";
+            string path = Path.Combine(logs, Today + ".log");
+            string exceptionPath = Path.Combine(logs, Today + "_Exception.log");
+            if (Directory.Exists(logs)) Directory.Delete(logs, true);
+            Directory.CreateDirectory(path);
+            HsLogger.EncodingCode = Encoding.UTF8;
+            try
+            {
+                string half = new string('a', 5000000);
+                defaultLogger.Info("big1" + half);
+                defaultLogger.Info("big2" + half);
+
+                Assert.Contains("big1", WaitFor(exceptionPath, "[ERROR]"));
+                Directory.Delete(path);
+                defaultLogger.Info("after unblocked");
+                // 这一批超过 Log.Size，写到 _2
+                Assert.Contains("big2", WaitFor(Path.Combine(logs, Today + "_2.log"), "after unblocked"));
+            }
+            finally
+            {
+                HsLogger.EncodingCode = null;
+            }
         }
     }
 }

@@ -253,7 +253,7 @@ namespace AsyncLogging
                         }
                     }
 
-                    if (cancellation.Token.IsCancellationRequested)
+                    if (cancellation.Token.IsCancellationRequested && logQueue.Count == 0)
                     {
                         return;
                     }
@@ -268,7 +268,7 @@ namespace AsyncLogging
         private void StartConsumer()
         {
             cancellation = new CancellationTokenSource();
-            consumerTask = new Task(this.ConsumeQueue, cancellation.Token);
+            consumerTask = new Task(this.ConsumeQueue);
             consumerTask.Start();
         }
 
@@ -290,6 +290,7 @@ namespace AsyncLogging
             {
                 WriteExceptionLog(ex);
                 buffer.Clear();
+                buffer.Append(o);
                 CloseWriter();
             }
         }
@@ -300,6 +301,7 @@ namespace AsyncLogging
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteExceptionLog(Exception ex)
         {
+            FileStream exceptionStream = null;
             try
             {
                 string exceptionFile = CurrentFilePath;
@@ -309,7 +311,7 @@ namespace AsyncLogging
                 }
                 exceptionFile = filePath.BuildFileNameWithSuffix(Context.gHogbZXcL);
 
-                FileStream exceptionStream = new FileStream(exceptionFile,
+                exceptionStream = new FileStream(exceptionFile,
                                                    FileMode.Append,
                                                    FileAccess.Write,
                                                    FileShare.None);
@@ -338,6 +340,10 @@ namespace AsyncLogging
             catch
             {
 
+            }
+            finally
+            {
+                if (exceptionStream != null) exceptionStream.Dispose();
             }
         }
 
@@ -384,6 +390,7 @@ namespace AsyncLogging
                                 CurrentFilePath = lastFile;
                         }
                     }
+                    CloseWriter();
                     OpenWriter();
                 }
 
@@ -645,10 +652,8 @@ namespace AsyncLogging
             if (disposed) return;
             if (disposing && consumerTask != null)
             {
-                if (consumerTask.Status == TaskStatus.Running)
-                {
-                    cancellation.Token.WaitHandle.WaitOne();
-                }
+                cancellation.Cancel();
+                signal.Set();
                 consumerTask.Wait();
                 consumerTask.Dispose();
             }

@@ -35,7 +35,7 @@ namespace LogPaths
             BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
             {
                 return string.Format(BasePath, o) + (o == "" ? "" : @"" + o + @"_") +
-                DateTime.Now.ToString("yyyyMMdd") + Extension;
+                DateTime.Now.ToString("yyyyMMdd") + @"_Exception" + Extension;
             }
             else
             {
