@@ -6,7 +6,7 @@ namespace Example
     class Program
     {
         /// <summary>
-        /// 写各级日志和一个捕获的异常，释放日志对象时等全部写完（最后一条后约 20 秒）
+        /// 写各级日志和一个捕获的异常，释放日志对象时等全部写完
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static void Main()
