@@ -276,21 +276,21 @@ namespace AsyncLogging
         /// 累加日志
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void AppendToBuffer(string o)
+        private void AppendToBuffer(string content)
         {
             try
             {
-                if ((buffer.Length + Encoding.Default.GetBytes(o).Length) >= 10000000)
+                if ((buffer.Length + Encoding.Default.GetBytes(content).Length) >= 10000000)
                 {
                     FlushBuffer();
                 }
-                buffer.Append(o);
+                buffer.Append(content);
             }
             catch (Exception ex)
             {
                 WriteExceptionLog(ex);
                 buffer.Clear();
-                buffer.Append(o);
+                buffer.Append(content);
                 CloseWriter();
             }
         }
@@ -368,8 +368,8 @@ namespace AsyncLogging
                     else if (fileName.LastIndexOf((Context.gHogbZXcL == "" ? "" : @"_") + DateTime.Now.ToString("yyyyMMdd") + @"_") > 0)
                     {
                         int i = fileName.LastIndexOf("_");
-                        int s = int.Parse(fileName.Substring(i + 1, fileName.Length - i - 1));
-                        CurrentFilePath = LogDirectory + fileName.Remove(i) + @"_" + (++s) + filePath.Extension;
+                        int suffix = int.Parse(fileName.Substring(i + 1, fileName.Length - i - 1));
+                        CurrentFilePath = LogDirectory + fileName.Remove(i) + @"_" + (++suffix) + filePath.Extension;
                     }
                     else
                     {
@@ -493,13 +493,13 @@ namespace AsyncLogging
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal void EnqueueEntry(LogInfo o)
+        internal void EnqueueEntry(LogInfo entry)
         {
             
-            o.strPID = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
-            o.strTID = Thread.CurrentThread.ManagedThreadId.ToString();
+            entry.strPID = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
+            entry.strTID = Thread.CurrentThread.ManagedThreadId.ToString();
             
-            logQueue.Enqueue(o);
+            logQueue.Enqueue(entry);
 
             if (logQueue.Count > maxQueueLength)
             {
@@ -547,9 +547,9 @@ namespace AsyncLogging
         /// 设置用户标示
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetLogName(string o)
+        public void SetLogName(string name)
         {
-            Context.gHogbZXcL =o;
+            Context.gHogbZXcL =name;
             try
             {
                 CurrentFilePath = filePath.BuildFileName(Context.gHogbZXcL);
@@ -567,16 +567,16 @@ namespace AsyncLogging
         /// 设置日志目录
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetLogDirectory(string o)
+        public void SetLogDirectory(string directory)
         {
-            if (!string.IsNullOrEmpty(o))
+            if (!string.IsNullOrEmpty(directory))
             {
                 try
                 {
-                    if (o.LastIndexOf(@"\") == o.Length - 1)
-                        filePath.BasePath = Path.GetFullPath(o);
+                    if (directory.LastIndexOf(@"\") == directory.Length - 1)
+                        filePath.BasePath = Path.GetFullPath(directory);
                     else
-                        filePath.BasePath = Path.GetFullPath(o) + @"\";
+                        filePath.BasePath = Path.GetFullPath(directory) + @"\";
                     CurrentFilePath = filePath.BuildFileName(Context.gHogbZXcL);
                     LogDirectory = CurrentFilePath
                         .Substring(0, CurrentFilePath.LastIndexOf(@"\"));
@@ -592,48 +592,48 @@ namespace AsyncLogging
         /// 记录调试日志
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void Debug(string o, string s = null)
+        public void Debug(string message, string location = null)
         {
-            WriteEntry(HSLogLevel.DEBUG, HSLogFormat.Common, o, s, null);
+            WriteEntry(HSLogLevel.DEBUG, HSLogFormat.Common, message, location, null);
         }
 
         /// <summary>
         /// 记录一般运行日志
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void Info(string o, string s = null)
+        public void Info(string message, string location = null)
         {
-            WriteEntry(HSLogLevel.INFO, HSLogFormat.Common, o, s, null);
+            WriteEntry(HSLogLevel.INFO, HSLogFormat.Common, message, location, null);
         }
 
         /// <summary>
         /// 记录警告日志
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void Warn(string o, string s = null)
+        public void Warn(string message, string location = null)
         {
-            WriteEntry(HSLogLevel.WARN, HSLogFormat.Common, o, s, null);
+            WriteEntry(HSLogLevel.WARN, HSLogFormat.Common, message, location, null);
         }
 
         /// <summary>
         /// 记录错误日志
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void Error(string o, string s = null)
+        public void Error(string message, string location = null)
         {
-            WriteEntry(HSLogLevel.ERROR, HSLogFormat.Common, o, s, null);
+            WriteEntry(HSLogLevel.ERROR, HSLogFormat.Common, message, location, null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void LogException(Exception o, string s = null, HSLogLevel t = HSLogLevel.ERROR)
+        public void LogException(Exception ex, string location = null, HSLogLevel level = HSLogLevel.ERROR)
         {
-            WriteEntry(t, HSLogFormat.Exception, "", s, o);
+            WriteEntry(level, HSLogFormat.Exception, "", location, ex);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void LogExceptionFormatted(Exception o, string s = null, HSLogFormat t = HSLogFormat.Exception)
+        public void LogExceptionFormatted(Exception ex, string location = null, HSLogFormat format = HSLogFormat.Exception)
         {
-            WriteEntry(HSLogLevel.ERROR, t, "", s, o);
+            WriteEntry(HSLogLevel.ERROR, format, "", location, ex);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

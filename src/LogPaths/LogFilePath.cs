@@ -13,33 +13,33 @@ namespace LogPaths
         internal string Extension = null;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal string BuildFileName(string o)
+        internal string BuildFileName(string logName)
         {
             if (!string.IsNullOrEmpty(BasePath) &&
                 BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
             {
-                return string.Format(BasePath, o) + (o == "" ? "" : @"" + o + @"_") +
+                return string.Format(BasePath, logName) + (logName == "" ? "" : @"" + logName + @"_") +
             DateTime.Now.ToString("yyyyMMdd") + Extension;
             }
             else
             {
-                return BasePath + (o == "" ? "" : @"" + o + @"_") +
+                return BasePath + (logName == "" ? "" : @"" + logName + @"_") +
             DateTime.Now.ToString("yyyyMMdd") + Extension;
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal string BuildFileNameWithSuffix(string o)
+        internal string BuildFileNameWithSuffix(string logName)
         {
             if (!string.IsNullOrEmpty(BasePath) &&
             BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
             {
-                return string.Format(BasePath, o) + (o == "" ? "" : @"" + o + @"_") +
+                return string.Format(BasePath, logName) + (logName == "" ? "" : @"" + logName + @"_") +
                 DateTime.Now.ToString("yyyyMMdd") + @"_Exception" + Extension;
             }
             else
             {
-                return BasePath + (o == "" ? "" : @"" + o + @"_") +
+                return BasePath + (logName == "" ? "" : @"" + logName + @"_") +
             DateTime.Now.ToString("yyyyMMdd") + @"_Exception" + Extension;
             }
         }

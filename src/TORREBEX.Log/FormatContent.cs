@@ -8,14 +8,14 @@ namespace TORREBEX.Log
         /// 生成一条日志的文本，以换行结尾
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal string BuildLogContent(HSLogFormat o, LogInfo s)
+        internal string BuildLogContent(HSLogFormat format, LogInfo entry)
         {
             string content = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} [{1}] [{2}:{3}] [{4}] {5}{6}",
-                s.dtLogTime, s.eLogLevel, s.strPID, s.strTID, s.strUserName,
-                string.IsNullOrEmpty(s.strLocation) ? "" : s.strLocation + " ", s.strMessage) + Environment.NewLine;
-            if (o == HSLogFormat.Exception)
+                entry.dtLogTime, entry.eLogLevel, entry.strPID, entry.strTID, entry.strUserName,
+                string.IsNullOrEmpty(entry.strLocation) ? "" : entry.strLocation + " ", entry.strMessage) + Environment.NewLine;
+            if (format == HSLogFormat.Exception)
             {
-                content += s.ex + Environment.NewLine;
+                content += entry.ex + Environment.NewLine;
             }
             return content;
         }
