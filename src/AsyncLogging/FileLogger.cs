@@ -304,12 +304,11 @@ namespace AsyncLogging
             FileStream exceptionStream = null;
             try
             {
-                string exceptionFile = CurrentFilePath;
                 if (!Directory.Exists(LogDirectory))
                 {
                     Directory.CreateDirectory(LogDirectory);
                 }
-                exceptionFile = filePath.BuildFileNameWithSuffix(Context.gHogbZXcL);
+                string exceptionFile = filePath.BuildFileNameWithSuffix(Context.gHogbZXcL);
 
                 exceptionStream = new FileStream(exceptionFile,
                                                    FileMode.Append,
@@ -358,7 +357,7 @@ namespace AsyncLogging
                 {
                     OpenWriter();
                 }
-                if (maxFileSizeMb > 0 && (double)(fileStream.Length + HsLogger.EncodingCode.GetByteCount(buffer.ToString())) >= maxFileSizeMb * 1024.0 * 1024.0)
+                if (maxFileSizeMb > 0 && fileStream.Length + HsLogger.EncodingCode.GetByteCount(buffer.ToString()) >= maxFileSizeMb * 1024.0 * 1024.0)
                 {
                     string fileName = CurrentFilePath.Replace(LogDirectory, "").Replace(filePath.Extension, "");
                     if (fileName.LastIndexOf((Context.gHogbZXcL == "" ? "" : @"_") + DateTime.Now.ToString("yyyyMMdd")) < 0)
@@ -537,7 +536,7 @@ namespace AsyncLogging
             {
                 entry.strMessage = ex.Message;
             }
-            if ((int)logLevel > (int)LogLevel) return;
+            if (logLevel > LogLevel) return;
 
             EnqueueEntry(entry);
 

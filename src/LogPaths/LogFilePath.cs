@@ -18,12 +18,12 @@ namespace LogPaths
             if (!string.IsNullOrEmpty(BasePath) &&
                 BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
             {
-                return string.Format(BasePath, logName) + (logName == "" ? "" : @"" + logName + @"_") +
+                return string.Format(BasePath, logName) + (logName == "" ? "" : logName + @"_") +
             DateTime.Now.ToString("yyyyMMdd") + Extension;
             }
             else
             {
-                return BasePath + (logName == "" ? "" : @"" + logName + @"_") +
+                return BasePath + (logName == "" ? "" : logName + @"_") +
             DateTime.Now.ToString("yyyyMMdd") + Extension;
             }
         }
@@ -34,12 +34,12 @@ namespace LogPaths
             if (!string.IsNullOrEmpty(BasePath) &&
             BasePath == AppDomain.CurrentDomain.BaseDirectory + "Logs\\")
             {
-                return string.Format(BasePath, logName) + (logName == "" ? "" : @"" + logName + @"_") +
+                return string.Format(BasePath, logName) + (logName == "" ? "" : logName + @"_") +
                 DateTime.Now.ToString("yyyyMMdd") + @"_Exception" + Extension;
             }
             else
             {
-                return BasePath + (logName == "" ? "" : @"" + logName + @"_") +
+                return BasePath + (logName == "" ? "" : logName + @"_") +
             DateTime.Now.ToString("yyyyMMdd") + @"_Exception" + Extension;
             }
         }
